@@ -302,5 +302,13 @@ public class SoundManager : MonoSingleton<SoundManager>
 
     public void Pause(bool pause)
     {
+        List<AudioSource> sources = new List<AudioSource>(m_EffectAudioList) { m_UiAudioSource, m_BgAudioSource, m_StorySource };
+        foreach (var item in sources)
+        {
+            if (pause)
+                item.Pause();
+            else
+                item.UnPause();
+        }
     }
 }
