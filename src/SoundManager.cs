@@ -150,6 +150,8 @@ public class SoundManager : MonoSingleton<SoundManager>
     void OnLoadSoundFinish(string path, UnityEngine.Object obj, object param1 = null, object param2 = null, object param3 = null)
     {
         AudioClip clip = obj as AudioClip;
+        if (m_BgAudioSource.clip != null)
+            ResourceManager.Instance.ReleaseResource(m_BgAudioSource.clip, true);
         m_BgAudioSource.clip = clip;
         m_BgAudioSource.Play();
     }
@@ -201,6 +203,17 @@ public class SoundManager : MonoSingleton<SoundManager>
         }
 
     }
+    void StopEffectSound(AudioSource audio)
+    {
+        foreach (var item in m_EffectSoundDic)
+        {
+            if (item.Value == audio)
+            {
+                StopEffectSound(item.Key);
+                return;
+            }
+        }
+    }
     public float PlayEffectSound(long guid, string soundName)
     {
         if (!m_bOpenEffectSound)
@@ -231,10 +244,11 @@ public class SoundManager : MonoSingleton<SoundManager>
         {
             return 0;
         }
+        StopEffectSound(audio);
         audio.clip = clip;
         audio.Play();
-        // Add throws if the same guid is still playing; callers must stop the earlier sound or
-        // wait for it to finish before reusing a guid.
+        // Add throws if the same guid is still playing on another source; callers must stop the
+        // earlier sound or wait for it to finish before reusing a guid.
         m_EffectSoundDic.Add(guid, audio);
 
         StartCoroutine(WaiteEffectSound(guid, audio, clip));
@@ -268,6 +282,7 @@ public class SoundManager : MonoSingleton<SoundManager>
         {
             return 0;
         }
+        StopEffectSound(audio);
         audio.clip = clip;
         audio.Play();
 

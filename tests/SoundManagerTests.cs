@@ -140,6 +140,9 @@ public class SoundManagerTests
         m_Manager.PlayEffectSound(2, "hit.wav");
         m_Manager.PlayEffectSound(3, "boom.wav");
         Assert.Equal("boom", m_Manager.m_EffectAudioList[0].clip.name);
+        Time.RunFrame(0.5f);
+        m_Manager.StopEffectSound(2);
+        Assert.True(m_Manager.m_EffectAudioList[0].isPlaying);
     }
 
     [Fact]
