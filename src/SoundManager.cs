@@ -251,7 +251,7 @@ public class SoundManager : MonoSingleton<SoundManager>
         // earlier sound or wait for it to finish before reusing a guid.
         m_EffectSoundDic.Add(guid, audio);
 
-        StartCoroutine(WaiteEffectSound(guid, audio, clip));
+        StartCoroutine(WaitEffectSound(guid, audio, clip));
 
         return clip.length;
     }
@@ -290,7 +290,7 @@ public class SoundManager : MonoSingleton<SoundManager>
         // the indexer overwrites instead of throwing, and the first coroutine to finish removes
         // the entry for both.
         m_EffectSoundDic[clip.GetInstanceID()] = audio;
-        StartCoroutine(WaiteEffectSound(clip.GetInstanceID(), audio, clip));
+        StartCoroutine(WaitEffectSound(clip.GetInstanceID(), audio, clip));
 
         return clip.length;
     }
@@ -299,7 +299,7 @@ public class SoundManager : MonoSingleton<SoundManager>
     /// Releases the clip after its full length only if the key is still in m_EffectSoundDic;
     /// StopEffectSound removes the key first, so a stopped sound is never released twice here.
     /// </summary>
-    IEnumerator WaiteEffectSound(long guid, AudioSource source, AudioClip clip)
+    IEnumerator WaitEffectSound(long guid, AudioSource source, AudioClip clip)
     {
         yield return new WaitForSeconds(clip.length);
         if (m_EffectSoundDic.ContainsKey(guid))
