@@ -117,8 +117,8 @@ public class SoundManager : MonoSingleton<SoundManager>
             m_UiAudioSource.clip = null;
         }
         m_sLateUiSoundPath = m_sUiSoundPath + soundName;
-        var clip1 = ResourceManager.Instance.LoadResource<AudioClip>(m_sLateUiSoundPath);
-        m_UiAudioSource.clip = clip1;
+        var clip = ResourceManager.Instance.LoadResource<AudioClip>(m_sLateUiSoundPath);
+        m_UiAudioSource.clip = clip;
         m_UiAudioSource.Play();
 
     }
